@@ -1,0 +1,26 @@
+using System;
+using System.Linq;
+
+namespace WelvaZa.EnviroCom.Reports
+{
+    internal static class ReportExt
+    {
+        /// <summary>
+        /// Edits the given array in place and returns that same array. An empty word makes Replace
+        /// throw.
+        /// </summary>
+        public static string[] ReplaceWord(this string[] source, string word, string newWord)
+        {
+            for(int i = 0; i < source.Length; i++)
+            {
+                string strWord =  string.Format("{0}",word);
+                if(source[i].Contains(strWord))
+                {
+                    source[i] = source[i].Replace(strWord, newWord);
+                }
+            }
+
+            return source;
+        }
+    }
+}
