@@ -1,4 +1,3 @@
-using WelvaZa.EnviroCom.Exceptions;
 using WelvaZa.EnviroCom.Views;
 using System;
 using System.Collections.Generic;
