@@ -158,6 +158,7 @@ namespace WelvaZa.EnviroCom
         private void _calibrationManager_OnBeginCalibration(object sender, EventArgs e)
         {
             CalibrationOperatorName = "";
+            InvokePropertyChanged("CalibrationStatusMessage");
             StartEngine(false);
             EnqueTaskTicket(new SendMessageTicket(EnviroComProtocol.Commands.CalRD, null));
         }
@@ -892,6 +893,7 @@ namespace WelvaZa.EnviroCom
             LoadViewModel();
             Logger.RegisterViewModel(this);
 
+            dataManager = new DataManager();
             protocolConfig = new ProtocolConfig();
             protocol = new EnviroComProtocol(protocolConfig);
 

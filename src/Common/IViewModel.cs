@@ -16,6 +16,7 @@ namespace WelvaZa.EnviroCom.Common
         None,
         Temperature,
         Rotation,
+        Complete,
     }
 
     /// <summary>

@@ -84,7 +84,7 @@ namespace WelvaZa.EnviroCom.Views
         for (int i = 0; i < viewModel.AnalyticsData.Count; i++)
         {
           (viewModel.AnalyticsPlotModel.Series[0] as LineSeries).Points.Add(
-            new DataPoint(viewModel.AnalyticsData[i].Time, viewModel.AnalyticsData[i].Value));
+            new DataPoint(viewModel.AnalyticsData[i].Time, (double)viewModel.AnalyticsData[i].Value));
         }
         // Passing true makes OxyPlot re-read the series data, not just repaint.
         viewModel.AnalyticsPlotModel.InvalidatePlot(true);

@@ -1,0 +1,16 @@
+using System;
+using WelvaZa.EnviroCom.Engine.TaskTickets;
+
+namespace WelvaZa.EnviroCom.Engine
+{
+    /// <summary>
+    /// Passed with the engine's OperationStartedDelegate.
+    /// </summary>
+    public class OperationStartedEventArgs: EventArgs
+    {
+        /// <summary>
+        /// The ticket of the task.
+        /// </summary>
+        public TaskTicketBase Ticket { get; set; }
+    }
+}
