@@ -54,8 +54,8 @@ namespace WelvaZa.EnviroCom.Views
             tbTempRef1.IsEnabled = false;
             tbTempSet1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.UserSet_1);
             // Setting this to 0 raises tbTempDevice1_ValueChanged. That handler only reacts if the
-            // setpoint is also 0.
-            tbTempDevice1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_1);
+            // setpoint is also 0. SetCurrentValue keeps the box bound to MeasureTemp.
+            tbTempDevice1.SetCurrentValue(Xceed.Wpf.Toolkit.DecimalUpDown.ValueProperty, Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_1));
             tbTempRef1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.ReferenceMeasurement_1);
             lblSevValueStatus.Visibility = Visibility.Collapsed;
             lblSevValueStatus.Content = "";

@@ -64,11 +64,11 @@ namespace WelvaZa.EnviroCom.Views
             tbTempRef2.IsEnabled = false;
             tbTempSet1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.UserSet_1);
             // Setting this to 0 raises tbTempDevice1_ValueChanged. It only reacts if setpoint 1 is
-            // also 0.
-            tbTempDevice1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_1);
+            // also 0. SetCurrentValue keeps both device boxes bound to MeasureTemp.
+            tbTempDevice1.SetCurrentValue(Xceed.Wpf.Toolkit.DecimalUpDown.ValueProperty, Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_1));
             tbTempRef1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.ReferenceMeasurement_1);
             tbTempSet2.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.UserSet_2);
-            tbTempDevice2.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_2);
+            tbTempDevice2.SetCurrentValue(Xceed.Wpf.Toolkit.DecimalUpDown.ValueProperty, Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_2));
             tbTempRef2.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.ReferenceMeasurement_2);
             lblSevValueStatus1.Visibility = Visibility.Collapsed;
             lblSevValueStatus2.Visibility = Visibility.Collapsed;
