@@ -849,7 +849,7 @@ namespace WelvaZa.EnviroCom
                 StartEngine(true);
                 StatusProgram = e.ProgramName;
                 SendCurrentSettingsProfile();
-                e.Success = true;
+                e.Success = EngineWorking;
             }
             catch (Exception)
             {
@@ -1211,10 +1211,10 @@ namespace WelvaZa.EnviroCom
             {
             }
 
-            // The stop commands above are still queued on the send engine. The 3 s delay gives
-            // them time to reach the device before the engines stop and the port closes.
-            // EngineWorking stays true for that window, so a StartEngine call made during it
-            // returns without starting.
+            // The stop commands above are still queued on the send engine. sendEngine.Stop lets
+            // them reach the device before its worker ends, so the port closes after them.
+            // EngineWorking stays true until then, so a StartEngine call made meanwhile returns
+            // without starting.
             Task.Delay(3000).ContinueWith(_ => {
                 try
                 {

@@ -88,9 +88,8 @@ namespace WelvaZa.EnviroCom.Common
             lock (fileLock)
             {
                 File.AppendAllLines(ConfigurationManager.LogFilePath, lines, Encoding.UTF8);
+                AddTerminalMessage(lines);
             }
-
-            AddTerminalMessage(lines);
         }
 
         public static void AddTerminalMessage(List<string> messages)
@@ -134,8 +133,11 @@ namespace WelvaZa.EnviroCom.Common
                 return;
             }
 
-            _terminalLines.Clear();
-            _viewModel.TerminalData = "";
+            lock (fileLock)
+            {
+                _terminalLines.Clear();
+                _viewModel.TerminalData = "";
+            }
         }
 
         public enum LogLevel

@@ -66,7 +66,8 @@ namespace WelvaZa.EnviroCom.Engine
         }
 
         /// <summary>
-        /// Aborts the running ticket and ends the worker; tickets still queued are not run.
+        /// Aborts the running ticket and waits for the worker to run the tickets still queued
+        /// and end.
         /// </summary>
         public void Stop()
         {
@@ -121,7 +122,8 @@ namespace WelvaZa.EnviroCom.Engine
                     {
                         Monitor.Wait(_sync);
                     }
-                    if (_stopping)
+                    // Stopping ends the worker only once the queue is empty.
+                    if (_queue.Count == 0)
                     {
                         _runningTask = null;
                         return;

@@ -158,6 +158,24 @@ namespace WelvaZa.EnviroCom.Tests
             }
         }
 
+        /// <summary>
+        /// Settings still going out when Stop comes do not hold back the stop commands queued
+        /// after them.
+        /// </summary>
+        [Fact]
+        public void Stop_SendsTicketsAlreadyQueued_InOrder()
+        {
+            using (new TestFolder())
+            {
+                Engine.Engine engine = StartEngine();
+                engine.EnqueueTask(new SendMessageTicket(EnviroComProtocol.Commands.Temp, "375"));
+                engine.EnqueueTask(new SendMessageTicket(EnviroComProtocol.Commands.TOff, null));
+                engine.EnqueueTask(new SendMessageTicket(EnviroComProtocol.Commands.Off, null));
+                engine.Stop();
+                Assert.Equal("Temp 375\r\nTOff\r\nOff\r\n", _device.Written);
+            }
+        }
+
         [Fact]
         public void PortThatCannotOpen_FailsTicketWithCommPortBusy()
         {
