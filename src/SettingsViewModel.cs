@@ -108,9 +108,8 @@ namespace WelvaZa.EnviroCom
             get { return _mixingModeRotateRock; }
             set
             {
-                _mixingModeRotateRock = value;
-                InvokePropertyChanged("MixingModeRotateRock");
-                InvokeSendMessage("MixingModeRotateRock");
+                Choose(value, ref _mixingModeRotateRock, ref _mixingModeStirrer, ref _mixingModeStirrerReserve,
+                    "MixingModeRotateRock", "MixingModeStirrer", "MixingModeStirrerReserve");
             }
         }
 
@@ -119,9 +118,8 @@ namespace WelvaZa.EnviroCom
             get { return _mixingModeStirrer; }
             set
             {
-                _mixingModeStirrer = value;
-                InvokePropertyChanged("MixingModeStirrer");
-                InvokeSendMessage("MixingModeStirrer");
+                Choose(value, ref _mixingModeStirrer, ref _mixingModeRotateRock, ref _mixingModeStirrerReserve,
+                    "MixingModeStirrer", "MixingModeRotateRock", "MixingModeStirrerReserve");
             }
         }
 
@@ -130,9 +128,8 @@ namespace WelvaZa.EnviroCom
             get { return _mixingModeStirrerReserve; }
             set
             {
-                _mixingModeStirrerReserve = value;
-                InvokePropertyChanged("MixingModeStirrerReserve");
-                InvokeSendMessage("MixingModeStirrerReserve");
+                Choose(value, ref _mixingModeStirrerReserve, ref _mixingModeRotateRock, ref _mixingModeStirrer,
+                    "MixingModeStirrerReserve", "MixingModeRotateRock", "MixingModeStirrer");
             }
         }
 
@@ -141,9 +138,8 @@ namespace WelvaZa.EnviroCom
             get { return _timeModeTempOnly; }
             set
             {
-                _timeModeTempOnly = value;
-                InvokePropertyChanged("TimeModeTempOnly");
-                InvokeSendMessage("TimeModeTempOnly");
+                Choose(value, ref _timeModeTempOnly, ref _timeModeMixerOnly, ref _timeModeMixerAndTemp,
+                    "TimeModeTempOnly", "TimeModeMixerOnly", "TimeModeMixerAndTemp");
             }
         }
 
@@ -152,9 +148,8 @@ namespace WelvaZa.EnviroCom
             get { return _timeModeMixerOnly; }
             set
             {
-                _timeModeMixerOnly = value;
-                InvokePropertyChanged("TimeModeMixerOnly");
-                InvokeSendMessage("TimeModeMixerOnly");
+                Choose(value, ref _timeModeMixerOnly, ref _timeModeTempOnly, ref _timeModeMixerAndTemp,
+                    "TimeModeMixerOnly", "TimeModeTempOnly", "TimeModeMixerAndTemp");
             }
         }
 
@@ -163,9 +158,8 @@ namespace WelvaZa.EnviroCom
             get { return _timeModeMixerAndTemp; }
             set
             {
-                _timeModeMixerAndTemp = value;
-                InvokePropertyChanged("TimeModeMixerAndTemp");
-                InvokeSendMessage("TimeModeMixerAndTemp");
+                Choose(value, ref _timeModeMixerAndTemp, ref _timeModeTempOnly, ref _timeModeMixerOnly,
+                    "TimeModeMixerAndTemp", "TimeModeTempOnly", "TimeModeMixerOnly");
             }
         }
 
@@ -174,9 +168,8 @@ namespace WelvaZa.EnviroCom
             get { return _alarmLevel1; }
             set
             {
-                _alarmLevel1 = value;
-                InvokePropertyChanged("AlarmLevel1");
-                InvokeSendMessage("AlarmLevel1");
+                Choose(value, ref _alarmLevel1, ref _alarmLevel2, ref _alarmLevel3,
+                    "AlarmLevel1", "AlarmLevel2", "AlarmLevel3");
             }
         }
 
@@ -185,9 +178,8 @@ namespace WelvaZa.EnviroCom
             get { return _alarmLevel2; }
             set
             {
-                _alarmLevel2 = value;
-                InvokePropertyChanged("AlarmLevel2");
-                InvokeSendMessage("AlarmLevel2");
+                Choose(value, ref _alarmLevel2, ref _alarmLevel1, ref _alarmLevel3,
+                    "AlarmLevel2", "AlarmLevel1", "AlarmLevel3");
             }
         }
 
@@ -196,9 +188,8 @@ namespace WelvaZa.EnviroCom
             get { return _alarmLevel3; }
             set
             {
-                _alarmLevel3 = value;
-                InvokePropertyChanged("AlarmLevel3");
-                InvokeSendMessage("AlarmLevel3");
+                Choose(value, ref _alarmLevel3, ref _alarmLevel1, ref _alarmLevel2,
+                    "AlarmLevel3", "AlarmLevel1", "AlarmLevel2");
             }
         }
 
@@ -250,6 +241,28 @@ namespace WelvaZa.EnviroCom
             var json = JsonConvert.SerializeObject(this);
             var clone = JsonConvert.DeserializeObject<SettingsViewModel>(json);
             return clone;
+        }
+
+        /// <summary>
+        /// Keeps a radio group to exactly one choice whatever order WPF writes in: a true chooses
+        /// <paramref name="name"/>, clears its two siblings and sends once; a false is dropped, as
+        /// it would either change nothing or leave the group empty (e.g. the sibling unchecked while
+        /// still bound to the program step being left).
+        /// </summary>
+        private void Choose(bool value, ref bool chosen, ref bool other1, ref bool other2,
+            string name, string name1, string name2)
+        {
+            if (!value)
+            {
+                return;
+            }
+            chosen = true;
+            other1 = false;
+            other2 = false;
+            InvokePropertyChanged(name);
+            InvokePropertyChanged(name1);
+            InvokePropertyChanged(name2);
+            InvokeSendMessage(name);
         }
 
         public void InvokeSendMessage(string propertyName)

@@ -15,6 +15,11 @@ namespace Xceed.Wpf.Toolkit
 
         private bool _updatingText;
 
+        /// <summary>
+        /// Set while the value is set from typed text, so that the text is left as typed.
+        /// </summary>
+        private bool _typing;
+
         public DateTime? Value
         {
             get { return (DateTime?)GetValue(ValueProperty); }
@@ -24,13 +29,20 @@ namespace Xceed.Wpf.Toolkit
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DateTimePicker picker = (DateTimePicker)d;
-            picker._updatingText = true;
-            picker.Text = picker.Value == null ? "" : picker.Value.Value.ToString("g", CultureInfo.CurrentCulture);
-            picker._updatingText = false;
+            if (!picker._typing)
+                picker.UpdateText();
+        }
+
+        private void UpdateText()
+        {
+            _updatingText = true;
+            Text = Value == null ? "" : Value.Value.ToString("g", CultureInfo.CurrentCulture);
+            _updatingText = false;
         }
 
         /// <summary>
-        /// Text that parses as a date sets the value; empty text clears it.
+        /// Text that parses as a date sets the value; empty text clears it. The text stays as typed
+        /// until the box loses focus.
         /// </summary>
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
@@ -39,10 +51,21 @@ namespace Xceed.Wpf.Toolkit
                 return;
 
             DateTime parsed;
+            _typing = true;
             if (string.IsNullOrWhiteSpace(Text))
                 Value = null;
             else if (DateTime.TryParse(Text, CultureInfo.CurrentCulture, DateTimeStyles.None, out parsed))
                 Value = parsed;
+            _typing = false;
+        }
+
+        /// <summary>
+        /// On leaving the box the text shows the value that was kept.
+        /// </summary>
+        protected override void OnLostFocus(RoutedEventArgs e)
+        {
+            base.OnLostFocus(e);
+            UpdateText();
         }
     }
 }

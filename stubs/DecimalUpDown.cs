@@ -34,6 +34,11 @@ namespace Xceed.Wpf.Toolkit
         /// </summary>
         private bool _updatingText;
 
+        /// <summary>
+        /// Set while the value is set from typed text, so that the text is left as typed.
+        /// </summary>
+        private bool _typing;
+
         public decimal? Value
         {
             get { return (decimal?)GetValue(ValueProperty); }
@@ -87,7 +92,8 @@ namespace Xceed.Wpf.Toolkit
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DecimalUpDown box = (DecimalUpDown)d;
-            box.UpdateText();
+            if (!box._typing)
+                box.UpdateText();
             box.RaiseEvent(new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue, ValueChangedEvent));
         }
 
@@ -109,7 +115,8 @@ namespace Xceed.Wpf.Toolkit
         }
 
         /// <summary>
-        /// Typed text sets the value as soon as it parses; empty text clears it.
+        /// Typed text sets the value as soon as it parses; empty text clears it. The text stays as
+        /// typed until the box loses focus.
         /// </summary>
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
@@ -118,10 +125,12 @@ namespace Xceed.Wpf.Toolkit
                 return;
 
             decimal parsed;
+            _typing = true;
             if (string.IsNullOrWhiteSpace(Text))
                 Value = null;
             else if (decimal.TryParse(Text, NumberStyles.Number, CultureInfo.CurrentCulture, out parsed))
                 Value = parsed;
+            _typing = false;
         }
 
         /// <summary>

@@ -128,6 +128,32 @@ namespace WelvaZa.EnviroCom.Tests
         }
 
         [Fact]
+        public void Settings_RadioClickSendsNewModeOnceInEitherWriteOrder_FalseNeverEmptiesGroup()
+        {
+            var settings = new SettingsViewModel();
+            Func<string> mode = () => string.Concat(settings.MixingModeRotateRock ? 1 : 0,
+                settings.MixingModeStirrer ? 1 : 0, settings.MixingModeStirrerReserve ? 1 : 0);
+            var sent = new List<string>();
+            var changed = new List<string>();
+            settings.SendMessage += (s, e) => sent.Add(e.PropertyName + " " + mode());
+            settings.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            // A click writes the new radio's true and the old radio's false, in either order.
+            settings.MixingModeStirrer = true;
+            settings.MixingModeRotateRock = false;
+            Assert.Equal(new[] { "MixingModeRotateRock", "MixingModeStirrer", "MixingModeStirrerReserve" },
+                changed.OrderBy(n => n));
+            settings.MixingModeStirrer = false;
+            settings.MixingModeStirrerReserve = true;
+            Assert.Equal(new[] { "MixingModeStirrer 010", "MixingModeStirrerReserve 001" }, sent);
+
+            // Switching steps unchecks the old step's radio while it is still bound to it.
+            settings.MixingModeStirrerReserve = false;
+            Assert.Equal("001", mode());
+            Assert.Equal(2, sent.Count);
+        }
+
+        [Fact]
         public void ViewModel_ShowsMeasuredTemperatureInFahrenheitOnceChosen()
         {
             using (new TestFolder())
