@@ -1498,6 +1498,11 @@ namespace WelvaZa.EnviroCom
             Programs.Clear();
             foreach (ProgramModel m in config.Programs)
             {
+                // List is not stored, so each step is pointed back at its program's steps.
+                foreach (ProgramItemViewModel item in m.Program.ProgramItems)
+                {
+                    item.List = m.Program.ProgramItems;
+                }
                 Programs.Add(m);
             }
         }

@@ -88,13 +88,18 @@ namespace WelvaZa.EnviroCom.Views
         }
 
         /// <summary>
-        /// The ViewModel stores a clone, so dashboard edits don't change the saved profile.
+        /// The ViewModel stores a clone, so dashboard edits don't change the saved profile. While
+        /// the engine runs the whole profile is sent; otherwise the next start sends it.
         /// </summary>
         private void btnLoad_Click(object sender, RoutedEventArgs e)
         {
             if (this.SelectedProfile != null)
             {
                 this.ViewModel.CurrentSettings = this.SelectedProfile.Profile;
+                if (this.ViewModel.EngineWorking)
+                {
+                    this.ViewModel.SendCurrentSettingsProfile();
+                }
             }
         }
 
