@@ -1183,7 +1183,11 @@ namespace WelvaZa.EnviroCom
             TempAlarmVisibility = false;
 
             MeasureAdjTemp = 0;
+            // The reset is no reading, so analytics does not record it as a sample.
+            bool analyticsEnabled = _isAnalyticsEnabled;
+            _isAnalyticsEnabled = false;
             MeasureTemp = 0;
+            _isAnalyticsEnabled = analyticsEnabled;
             MeasureSpeed = 0;
             AdjSpeedLock = 0;
             MeasureTimer = 0;
@@ -1211,6 +1215,9 @@ namespace WelvaZa.EnviroCom
             {
             }
 
+            // The port is kept here, as SetCOMPort may put a new one in its place meanwhile.
+            ICommunication stoppedCommunication = communication;
+
             // The stop commands above are still queued on the send engine. sendEngine.Stop lets
             // them reach the device before its worker ends, so the port closes after them.
             // EngineWorking stays true until then, so a StartEngine call made meanwhile returns
@@ -1234,7 +1241,7 @@ namespace WelvaZa.EnviroCom
 
                 try
                 {
-                    communication.Close();
+                    stoppedCommunication.Close();
                 }
                 catch
                 { }
@@ -1452,14 +1459,16 @@ namespace WelvaZa.EnviroCom
 
         /// <summary>
         /// The engine is stopped and the port closed before a new SerialComm is built from the
-        /// saved port name. It uses the same parameters as the constructor.
+        /// saved port name. It uses the same parameters as the constructor. A running engine
+        /// closes its port itself once the stop commands have gone out.
         /// </summary>
         private void SetCOMPort(string portName)
         {
             try
             {
                 StopEngine();
-                communication.Close();
+                if (!EngineWorking)
+                    communication.Close();
 
                 string com = ConfigurationManager.Configuration.SerialPortName;
                 communication = new SerialComm(com, 19200, 200);

@@ -104,9 +104,8 @@ namespace WelvaZa.EnviroCom.Common {
                     ConfigurationManager.SaveConfiguration(configuration);
                 }
                 data = File.ReadAllText(path);
-                // An empty file deserialises to null here and is returned as null, not replaced by
-                // defaults.
-                configuration = JsonConvert.DeserializeObject<ConfigurationModel>(data);
+                // An empty file deserialises to null, so the defaults are used for it.
+                configuration = JsonConvert.DeserializeObject<ConfigurationModel>(data) ?? new ConfigurationModel();
                 return configuration;
             } catch (Exception ex) {
                 Logger.Log(Logger.LogLevel.Error, ex.Message, ex);

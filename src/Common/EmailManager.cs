@@ -114,6 +114,8 @@ namespace WelvaZa.EnviroCom.Common {
 
         protected static Exception SendEmail(string messageToSend, string subject, string[] emailTo, LinkedResource[] resources, string[] attachements, int timeout = 30000) {
             Exception exception = null;
+            MailMessage message = null;
+            SmtpClient client = null;
             try {
                 if (messageToSend == null) {
                     throw new ArgumentNullException("messageToSend");
@@ -122,7 +124,7 @@ namespace WelvaZa.EnviroCom.Common {
                 // The sender address is the SMTP login, so the login must be a valid e-mail
                 // address or this throws.
                 MailAddress fromAddress = new MailAddress(configuration.SMTPLogin, "");
-                MailMessage message = new MailMessage();
+                message = new MailMessage();
 
                 // A null emailTo or an invalid address throws and is returned as the failure.
                 foreach (string mailTo in emailTo) {
@@ -148,7 +150,7 @@ namespace WelvaZa.EnviroCom.Common {
                         message.Attachments.Add(data);
                     }
                 }
-                SmtpClient client = new SmtpClient(configuration.SMTPHost, configuration.SMTPPort);
+                client = new SmtpClient(configuration.SMTPHost, configuration.SMTPPort);
                 client.Timeout = timeout;
                 NetworkCredential credential = new NetworkCredential(configuration.SMTPLogin, configuration.SMTPPassword);
                 client.EnableSsl = configuration.SMTPSSL;
@@ -160,6 +162,14 @@ namespace WelvaZa.EnviroCom.Common {
             } catch (Exception ex) {
                 Logger.Log(Logger.LogLevel.Error, "EmailManager.SendEmail error, " + ex.Message, ex);
                 exception = ex;
+            } finally {
+                // Releases the SMTP connection and any attachment files, whether sent or not.
+                if (message != null) {
+                    message.Dispose();
+                }
+                if (client != null) {
+                    client.Dispose();
+                }
             }
             return exception;
         }

@@ -272,8 +272,10 @@ namespace WelvaZa.EnviroCom.Views
 
                 ConfigurationManager.SaveConfiguration(c);
 
-                // After an add this selects the new program, which was appended last.
-                listPrograms.SelectedIndex = listPrograms.Items.Count - 1;
+                // After an add this selects the new program, which was appended last. An override
+                // keeps the selection made above.
+                if (!overrideProgram)
+                    listPrograms.SelectedIndex = listPrograms.Items.Count - 1;
                 this.EditMode = false;
             }
             else

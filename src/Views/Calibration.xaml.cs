@@ -21,9 +21,14 @@ namespace WelvaZa.EnviroCom.Views
     {
       InitializeComponent();
 
-      // The handlers are never removed, so the singleton manager keeps this control alive.
+      // The handlers are removed when the settings view that holds this control is left.
       Manager.OnBeginCalibration += Manager_OnBeginCalibration;
       Manager.OnEndCalibration += Manager_OnEndCalibration;
+      Unloaded += delegate
+      {
+        Manager.OnBeginCalibration -= Manager_OnBeginCalibration;
+        Manager.OnEndCalibration -= Manager_OnEndCalibration;
+      };
     }   
     
     private void Manager_OnEndCalibration(object sender, EventArgs e)

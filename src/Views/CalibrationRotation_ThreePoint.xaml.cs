@@ -138,8 +138,6 @@ namespace WelvaZa.EnviroCom.Views
                 Manager.CalibrationModel.Rotation.UserSet_2 = speed;
 
                 btnSet2.IsEnabled = false;
-                // The step 1 speed spinner is locked only now, so Calculate reads the speed that
-                // was actually applied.
                 spinnerSet1.IsEnabled = false;
 
                 spinnerBhs1.IsEnabled = false;
@@ -238,12 +236,12 @@ namespace WelvaZa.EnviroCom.Views
             System.UInt16 Ahs = Manager.InitialCalibrationData.Ahs;
             System.Int16 Bhs = Manager.InitialCalibrationData.Bhs;
 
-            // Every spinner has a value at this point, because Calculate is enabled only after
-            // step 4 has accepted a speed above zero.
-            float s1 = (float)spinnerSet1.Value.Value;
-            float s2 = (float)spinnerSet2.Value.Value;
-            float s3 = (float)spinnerSet3.Value.Value;
-            float s4 = (float)spinnerSet4.Value.Value;
+            // The speeds are those applied at each step. A speed spinner edited or cleared after
+            // its step does not count.
+            float s1 = Manager.CalibrationModel.Rotation.UserSet_1;
+            float s2 = Manager.CalibrationModel.Rotation.UserSet_2;
+            float s3 = Manager.CalibrationModel.Rotation.UserSet_3;
+            float s4 = Manager.CalibrationModel.Rotation.UserSet_4;
 
             // Readings become offsets from the initial value. For example, a reading of 105 with
             // Bls 100 gives b1 = 5.

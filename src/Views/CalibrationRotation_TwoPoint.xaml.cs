@@ -87,7 +87,7 @@ namespace WelvaZa.EnviroCom.Views
 
                 // The references are seeded after the spinners are enabled. Nothing changes them
                 // before this step ends, because the guard flag only takes effect on user edits.
-                Manager.CalibrationModel.Rotation.ReferenceMeasurement_1 = Manager.InitialCalibrationData.Bls;
+                Manager.CalibrationModel.Rotation.ReferenceMeasurement_1 = Manager.InitialCalibrationData.Bhs;
                 Manager.CalibrationModel.Rotation.ReferenceMeasurement_2 = Manager.InitialCalibrationData.Bhs;
             }
         }
@@ -148,8 +148,9 @@ namespace WelvaZa.EnviroCom.Views
             System.UInt16 Ahs = Manager.InitialCalibrationData.Ahs;
             System.Int16 Bhs = Manager.InitialCalibrationData.Bhs;
 
-            float s1 = (float)spinnerSet1.Value.Value;
-            float s2 = (float)spinnerSet2.Value.Value;
+            // The speeds are those applied at each step, whatever the spinners show now.
+            float s1 = Manager.CalibrationModel.Rotation.UserSet_1;
+            float s2 = Manager.CalibrationModel.Rotation.UserSet_2;
 
             float b1 = (float)spinnerBhs1.Value.Value - Bhs;
             float b2 = (float)spinnerBhs2.Value.Value - Bhs;

@@ -12,6 +12,11 @@ namespace WelvaZa.EnviroCom.Views
     {
         private DispatcherTimer _waitTimer;
 
+        /// <summary>
+        /// The settling wait after a match; Reset stops it.
+        /// </summary>
+        private DispatcherTimer _settleTimer;
+
         #region Constructors
 
         public CalibrationTemperature_OnePoint()
@@ -41,6 +46,7 @@ namespace WelvaZa.EnviroCom.Views
         public void Reset()
         {
             _waitTimer.Stop();
+            _settleTimer?.Stop();
             Manager.CalibrationModel.Temperature.Mode = TemperatureCalibrationMode.OnePoint;
             Manager.CalibrationModel.Temperature.UserSet_1 = 20.0f;
             Manager.CalibrationModel.Temperature.DeviceMeasurement_1 = 0.0f;
@@ -69,15 +75,15 @@ namespace WelvaZa.EnviroCom.Views
         /// </summary>
         private void btnSet1_Click(object sender, RoutedEventArgs e)
         {
-            Manager.CalibrationData.At = 1.0f;
-            Manager.CalibrationData.Bt = 0.0f;
-            Manager.SetCalibration();
             // send out the reference
             Manager.CalibrationModel.Temperature.UserSet_1 = Convert.ToSingle(tbTempSet1.Value ?? 0);
-            // An empty field becomes 0. A setpoint of 0 or below sends nothing and leaves Set
-            // enabled.
+            // An empty field becomes 0. A setpoint of 0 or below sends nothing, leaves the device's
+            // calibration as it is and leaves Set enabled.
             if (Manager.CalibrationModel.Temperature.UserSet_1 > 0)
             {
+                Manager.CalibrationData.At = 1.0f;
+                Manager.CalibrationData.Bt = 0.0f;
+                Manager.SetCalibration();
                 Manager.SetDeviceTemperature(Manager.CalibrationModel.Temperature.UserSet_1);
                 btnSet1.IsEnabled = false;
                 tbTempSet1.IsEnabled = false;
@@ -115,8 +121,12 @@ namespace WelvaZa.EnviroCom.Views
                     {
                         lblSevValueStatus.Foreground = Brushes.Green;
                         // The label turns green at once, but the reference entry only opens after
-                        // this 300 s (5 min) settling wait.
+                        // this 300 s (5 min) settling wait. A later match while it runs starts no
+                        // second wait.
+                        if (_settleTimer != null && _settleTimer.IsEnabled)
+                            return;
                         DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(300) };
+                        _settleTimer = timer;
                         timer.Start();
                         timer.Tick += delegate (Object s, EventArgs args)
                         {

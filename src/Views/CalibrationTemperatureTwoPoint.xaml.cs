@@ -12,6 +12,12 @@ namespace WelvaZa.EnviroCom.Views
     {
         private DispatcherTimer _waitTimer;
 
+        /// <summary>
+        /// The settling waits after a match at point 1 and point 2; Reset stops them.
+        /// </summary>
+        private DispatcherTimer _settleTimer1;
+        private DispatcherTimer _settleTimer2;
+
         #region Constructors
 
         public CalibrationTemperature_TwoPoint()
@@ -47,6 +53,8 @@ namespace WelvaZa.EnviroCom.Views
         public void Reset()
         {
             _waitTimer.Stop();
+            _settleTimer1?.Stop();
+            _settleTimer2?.Stop();
             Manager.CalibrationModel.Temperature.Mode = TemperatureCalibrationMode.TwoPoint;
             Manager.CalibrationModel.Temperature.UserSet_1 = 20.0f;
             Manager.CalibrationModel.Temperature.DeviceMeasurement_1 = 0.0f;
@@ -84,15 +92,15 @@ namespace WelvaZa.EnviroCom.Views
         /// </summary>
         private void btnSet1_Click(object sender, RoutedEventArgs e)
         {
-            Manager.CalibrationData.At = 1.0f;
-            Manager.CalibrationData.Bt = 0.0f;
-            Manager.SetCalibration();
             // send out the reference
             Manager.CalibrationModel.Temperature.UserSet_1 = Convert.ToSingle(tbTempSet1.Value ?? 0);
-            // An empty field becomes 0. A setpoint of 0 or below sends nothing and leaves Set
-            // enabled.
+            // An empty field becomes 0. A setpoint of 0 or below sends nothing, leaves the device's
+            // calibration as it is and leaves Set enabled.
             if (Manager.CalibrationModel.Temperature.UserSet_1 > 0)
             {
+                Manager.CalibrationData.At = 1.0f;
+                Manager.CalibrationData.Bt = 0.0f;
+                Manager.SetCalibration();
                 Manager.SetDeviceTemperature(Manager.CalibrationModel.Temperature.UserSet_1);
                 btnSet1.IsEnabled = false;
                 tbTempSet1.IsEnabled = false;
@@ -164,8 +172,11 @@ namespace WelvaZa.EnviroCom.Views
                     {
                         lblSevValueStatus1.Foreground = Brushes.Green;
                         // After a match, point 1 waits 300 s (5 min) before its reference entry
-                        // opens.
+                        // opens. A later match while it waits starts no second wait.
+                        if (_settleTimer1 != null && _settleTimer1.IsEnabled)
+                            return;
                         DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(300) };
+                        _settleTimer1 = timer;
                         timer.Start();
                         timer.Tick += delegate (Object s, EventArgs args)
                         {
@@ -194,8 +205,11 @@ namespace WelvaZa.EnviroCom.Views
                     {
                         lblSevValueStatus2.Foreground = Brushes.Green;
                         // After a match, point 2 waits 300 s (5 min) before its reference entry
-                        // opens.
+                        // opens. A later match while it waits starts no second wait.
+                        if (_settleTimer2 != null && _settleTimer2.IsEnabled)
+                            return;
                         DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(300) };
+                        _settleTimer2 = timer;
                         timer.Start();
                         timer.Tick += delegate (Object s, EventArgs args)
                         {

@@ -20,7 +20,12 @@ namespace WelvaZa.EnviroCom.Views
             CalibrationManager manager = CalibrationManager.Instance;
             manager.OnBeginCalibration += manager_OnBeginCalibration;
             manager.OnEndCalibration += manager_OnEndCalibration;
-
+            // Each visit makes a new view, so the old one lets go of the manager when it leaves.
+            Unloaded += delegate
+            {
+                manager.OnBeginCalibration -= manager_OnBeginCalibration;
+                manager.OnEndCalibration -= manager_OnEndCalibration;
+            };
         }
 
         private void manager_OnBeginCalibration(object sender, EventArgs e)

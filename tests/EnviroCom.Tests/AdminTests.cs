@@ -134,6 +134,10 @@ namespace WelvaZa.EnviroCom.Tests
                 Assert.Single(moved);
                 Assert.Equal(corrupt, File.ReadAllText(moved[0]));
                 Assert.Equal("COM1", ConfigurationManager.LoadConfiguration().SerialPortName);
+
+                // An empty file, as an interrupted write leaves it, gives the defaults too.
+                File.WriteAllText(path, " ");
+                Assert.Equal("COM1", ConfigurationManager.LoadConfiguration().SerialPortName);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using WelvaZa.EnviroCom.Common;
@@ -195,6 +196,8 @@ namespace WelvaZa.EnviroCom.Tests
                     vm.MeasureTemp = 36.0m;
                     vm.MeasureTemp = 39.0m;
                     vm.MeasureTemp = 37.5m;
+                    // Stopping the engine resets the display, but records no sample.
+                    vm.StopEngine();
                     vm.StopAnalytics();
                     // Readings after the stop are not samples either.
                     vm.MeasureTemp = 50m;
@@ -238,6 +241,31 @@ namespace WelvaZa.EnviroCom.Tests
                 vm.StartEngine(true);
                 Assert.False(vm.EngineWorking);
                 Assert.Equal("Connecting...", vm.StatusEngineString);
+            }
+        }
+
+        /// <summary>
+        /// A new port chosen while the engine runs: the stop commands still reach the old port,
+        /// which is closed after them.
+        /// </summary>
+        [Fact]
+        public void SerialPortChangedWhileRunning_StopsOnOldPortThenClosesIt()
+        {
+            using (new TestFolder())
+            {
+                var vm = new ViewModel();
+                var device = new FakeCommunication();
+                typeof(ViewModel).GetField("communication", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, device);
+                vm.StartEngine(true);
+                Assert.True(vm.EngineWorking);
+
+                vm.SerialPortName = "COM7";
+                for (int i = 0; i < 100 && vm.EngineWorking; i++)
+                    Thread.Sleep(100);
+
+                Assert.False(vm.EngineWorking);
+                Assert.EndsWith("TOff\r\nStop\r\nPeltOff\r\nOff\r\n", device.Written);
+                Assert.False(device.IsOpened);
             }
         }
     }
