@@ -153,7 +153,7 @@ namespace WelvaZa.EnviroCom
         /// <summary>
         /// Clearing the operator name disables Next until a name is entered. The engine starts
         /// without TOn, and CalRD asks for the coefficients. Their 17-part reply, handled in
-        /// EncodeStatusFrame, switches the status to Ready.
+        /// DecodeStatusFrame, switches the status to Ready.
         /// </summary>
         private void _calibrationManager_OnBeginCalibration(object sender, EventArgs e)
         {
@@ -584,7 +584,7 @@ namespace WelvaZa.EnviroCom
                 // The comma is replaced so that the display always uses a dot, whatever the
                 // culture.
                 TempValueString = displayValue.ToString("#0.0").Replace(",", ".");
-                AddAnylyticsSample(value);
+                AddAnalyticsSample(value);
                 TempMonitorPC.Value = value;
             }
         }
@@ -994,7 +994,7 @@ namespace WelvaZa.EnviroCom
 
         /// <summary>
         /// The samples and statistics are reset before IsAnalyticsEnabled is set.
-        /// AddAnylyticsSample ignores readings until the flag is set, so none land in a half-reset
+        /// AddAnalyticsSample ignores readings until the flag is set, so none land in a half-reset
         /// state.
         /// </summary>
         public void StartAnalytics()
@@ -1037,7 +1037,7 @@ namespace WelvaZa.EnviroCom
             AnalyticsStopTime = DateTime.Now;
         }
 
-        public void AddAnylyticsSample(decimal value)
+        public void AddAnalyticsSample(decimal value)
         {
             if (!IsAnalyticsEnabled)
                 return;
@@ -1150,7 +1150,7 @@ namespace WelvaZa.EnviroCom
             readEngine = new Engine.Engine(protocol, communication, dataManager);
             readEngine.Start();
 
-            EnqueReedTaskTicket(new ReadMessageTicket());
+            EnqueReadTaskTicket(new ReadMessageTicket());
 
             EnqueTaskTicket(new SendMessageTicket(EnviroComProtocol.Commands.TOff, null));
             EnqueTaskTicket(new SendMessageTicket(EnviroComProtocol.Commands.TOff, null));
@@ -1333,7 +1333,7 @@ namespace WelvaZa.EnviroCom
 
         }
 
-        private void EnqueReedTaskTicket(TaskTicketBase ticket)
+        private void EnqueReadTaskTicket(TaskTicketBase ticket)
         {
             ticket.ExecutionCompleted += new TaskCompletedDelegate(readTicket_ExecutionCompleted);
             readEngine.EnqueueTask(ticket);
@@ -1355,8 +1355,8 @@ namespace WelvaZa.EnviroCom
             if (!EngineWorking || engineBeginStop)
                 return;
 
-            TaskTicketBase eventsourcce = sender as TaskTicketBase;
-            eventsourcce.ExecutionCompleted -= readTicket_ExecutionCompleted;
+            TaskTicketBase eventSource = sender as TaskTicketBase;
+            eventSource.ExecutionCompleted -= readTicket_ExecutionCompleted;
 
             string message = null;
 
@@ -1366,10 +1366,10 @@ namespace WelvaZa.EnviroCom
                 {
                     message = (sender as ReadMessageTicket).Message;
                     if (message != null)
-                        EncodeStatusFrame(message);
+                        DecodeStatusFrame(message);
                 }
 
-                EnqueReedTaskTicket(new ReadMessageTicket());
+                EnqueReadTaskTicket(new ReadMessageTicket());
             }
             else
             if (e.TicketResultState == TaskState.Failed)
@@ -1383,7 +1383,7 @@ namespace WelvaZa.EnviroCom
                 {
                     StatusEngine = StatusEngineEnum.Connecting;
 
-                    EnqueReedTaskTicket(new ReadMessageTicket());
+                    EnqueReadTaskTicket(new ReadMessageTicket());
                 });
 
             }
@@ -1393,9 +1393,9 @@ namespace WelvaZa.EnviroCom
         /// <summary>
         /// Decodes text string sent from device 
         /// </summary>
-        private bool EncodeStatusFrame(string message)
+        private bool DecodeStatusFrame(string message)
         {
-            bool bResult = false;
+            bool result = false;
 
             try
             {
@@ -1414,22 +1414,22 @@ namespace WelvaZa.EnviroCom
                     // 37.0, MeasureTimer 125 and MeasureTemp 36.8.
                     if (splitParts.Length == 3)
                     {
-                        decimal ad1;
-                        if (decimal.TryParse(splitParts[0].Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out ad1))
-                            MeasureAdjTemp = ad1;
+                        decimal temperature;
+                        if (decimal.TryParse(splitParts[0].Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out temperature))
+                            MeasureAdjTemp = temperature;
 
-                        if (decimal.TryParse(splitParts[2].Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out ad1))
-                            MeasureTemp = ad1;
+                        if (decimal.TryParse(splitParts[2].Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out temperature))
+                            MeasureTemp = temperature;
 
-                        int m1 = 0;
-                        int s1 = 0;
+                        int minutes = 0;
+                        int seconds = 0;
                         // A timer part without ':' throws on timeParts[1]. The catch below absorbs
                         // it after both temperatures are already set, and StatusEngine is then not
                         // moved to Connected.
                         string[] timeParts = splitParts[1].Trim().Split(':');
-                        if (int.TryParse(timeParts[0].Trim(), out m1) && int.TryParse(timeParts[1].Trim(), out s1))
+                        if (int.TryParse(timeParts[0].Trim(), out minutes) && int.TryParse(timeParts[1].Trim(), out seconds))
                         {
-                            MeasureTimer = (m1 * 60) + s1;
+                            MeasureTimer = (minutes * 60) + seconds;
                         }
 
                         // The status frame carries no speed, so the displayed speed is the last
@@ -1437,7 +1437,7 @@ namespace WelvaZa.EnviroCom
                         MeasureSpeed = this.AdjSpeedLock;
 
                         StatusEngine = StatusEngineEnum.Connected;
-                        bResult = true;
+                        result = true;
                     }
                     else
                     if (splitParts.Length == 17)
@@ -1454,7 +1454,7 @@ namespace WelvaZa.EnviroCom
             {
             }
 
-            return bResult;
+            return result;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace WelvaZa.EnviroCom.Comm
         /// <summary>
         /// Raised as a message goes out.
         /// </summary>
-        public event ProtocolProgressDelegate ProgressCalback;
+        public event ProtocolProgressDelegate ProgressCallback;
 
         /// <summary>
         /// Gets or sets the communication the messages go through.
@@ -95,9 +95,9 @@ namespace WelvaZa.EnviroCom.Comm
 
             Logger.Log(Logger.LogLevel.CommunicationOutput, message);
 
-            if (ProgressCalback != null)
+            if (ProgressCallback != null)
             {
-                ProgressCalback(1, 1, message);
+                ProgressCallback(1, 1, message);
             }
         }
 

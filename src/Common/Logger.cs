@@ -34,13 +34,13 @@ namespace WelvaZa.EnviroCom.Common
             _viewModel = viewModel;
         }
 
-        private static string RemoveEndBrakeLine(string message)
+        private static string RemoveEndLineBreak(string message)
         {
             message = message.TrimEnd();
             if (message.EndsWith("\n") || message.EndsWith("\r"))
             {
                 message = message.Substring(0, message.Length - 1);
-                message = RemoveEndBrakeLine(message);
+                message = RemoveEndLineBreak(message);
             }
             return message;
         }
@@ -50,7 +50,7 @@ namespace WelvaZa.EnviroCom.Common
             if (!string.IsNullOrWhiteSpace(message))
             {
                 message = message.Trim();
-                message = RemoveEndBrakeLine(message);
+                message = RemoveEndLineBreak(message);
             }
 
             var lines = new List<string>();

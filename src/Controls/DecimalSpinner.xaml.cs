@@ -149,7 +149,7 @@ namespace WelvaZa.EnviroCom.Controls
             }
         }
 
-        protected virtual void DownUpClicked()
+        protected virtual void OnDownClicked()
         {
             EventHandler<EventArgs> handler = DownClicked;
             if (handler != null)

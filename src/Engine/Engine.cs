@@ -95,7 +95,7 @@ namespace WelvaZa.EnviroCom.Engine
         /// </summary>
         public void EnqueueTask(TaskTicketBase ticket)
         {
-            EngineTaskBase task = EngineTaskBase.CreateConcreteEngineTast(ticket);
+            EngineTaskBase task = EngineTaskBase.CreateConcreteEngineTask(ticket);
             task.Protocol = _protocol;
             task.Communication = _communication;
             task.DataManager = _dataManager;

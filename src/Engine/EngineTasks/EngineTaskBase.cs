@@ -58,7 +58,7 @@ namespace WelvaZa.EnviroCom.Engine.EngineTasks
                     // The handler is removed in OnCompleted, OnError and OnAborted; setting a new
                     // protocol does not unhook the old one, so progress from a replaced protocol
                     // still reaches this task.
-                    _protocol.ProgressCalback += new ProtocolProgressDelegate(_protocol_ProgressCalback);
+                    _protocol.ProgressCallback += new ProtocolProgressDelegate(_protocol_ProgressCallback);
                 }
             }
         }
@@ -194,7 +194,7 @@ namespace WelvaZa.EnviroCom.Engine.EngineTasks
             }
         }
 
-        private void _protocol_ProgressCalback(long currentProgress, long maxProgress, string message)
+        private void _protocol_ProgressCallback(long currentProgress, long maxProgress, string message)
         {
             this.OnProgress(currentProgress, maxProgress, message);
         }
@@ -221,7 +221,7 @@ namespace WelvaZa.EnviroCom.Engine.EngineTasks
             {
                 // A new delegate over the same target and method compares equal, so this removes
                 // the handler added in the Protocol setter.
-                _protocol.ProgressCalback -= new ProtocolProgressDelegate(_protocol_ProgressCalback);
+                _protocol.ProgressCallback -= new ProtocolProgressDelegate(_protocol_ProgressCallback);
             }
 
             ((IClientNotification)_taskTicket).ChangeState(TaskState.Completed);
@@ -250,7 +250,7 @@ namespace WelvaZa.EnviroCom.Engine.EngineTasks
         {
             if (_protocol != null)
             {
-                _protocol.ProgressCalback -= new ProtocolProgressDelegate(_protocol_ProgressCalback);
+                _protocol.ProgressCallback -= new ProtocolProgressDelegate(_protocol_ProgressCallback);
             }
 
             ((IClientNotification)_taskTicket).ChangeState(TaskState.Failed);
@@ -295,7 +295,7 @@ namespace WelvaZa.EnviroCom.Engine.EngineTasks
         {
             if (_protocol != null)
             {
-                _protocol.ProgressCalback -= new ProtocolProgressDelegate(_protocol_ProgressCalback);
+                _protocol.ProgressCallback -= new ProtocolProgressDelegate(_protocol_ProgressCallback);
             }
 
             ((IClientNotification)_taskTicket).ChangeState(TaskState.Aborted);
@@ -320,7 +320,7 @@ namespace WelvaZa.EnviroCom.Engine.EngineTasks
         /// Create new task from specified ticket.
         /// </summary>
         /// <param name="taskTicket">The ticket that include all required information that task need to run.</param>
-        public static EngineTaskBase CreateConcreteEngineTast(TaskTicketBase taskTicket)
+        public static EngineTaskBase CreateConcreteEngineTask(TaskTicketBase taskTicket)
         {
             // Null or an unknown ticket type gives null rather than an exception, so callers must
             // check the result.

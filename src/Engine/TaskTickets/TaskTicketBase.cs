@@ -77,7 +77,7 @@ namespace WelvaZa.EnviroCom.Engine.TaskTickets
         /// <summary>
         /// Progress call back event.
         /// </summary>
-        public event TaskProgressCallbacDelegate ProgressCalback;
+        public event TaskProgressCallbackDelegate ProgressCallback;
 
         #region IClientNotification
 
@@ -155,16 +155,16 @@ namespace WelvaZa.EnviroCom.Engine.TaskTickets
 
             // Subscribers are cleared after the first completion, so a second completion call
             // reaches no one; a reused ticket needs its handlers added again.
-            ProgressCalback = null;
+            ProgressCallback = null;
             ExecutionCompleted = null;
         }
 
 
         void IClientNotification.OnProgressCallback(TaskTicketProgressCallbackEventArgs e)
         {
-            if (ProgressCalback != null)
+            if (ProgressCallback != null)
             {
-                ProgressCalback(this, e);
+                ProgressCallback(this, e);
             }
         }
 

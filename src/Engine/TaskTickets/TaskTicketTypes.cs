@@ -32,7 +32,7 @@ namespace WelvaZa.EnviroCom.Engine.TaskTickets
     /// Defines the method that will be called when task ticket procedure is completed.
     /// </summary>
     public delegate void TaskCompletedDelegate(object sender, TaskTicketCompletedEventArgs e);
-    public delegate void TaskProgressCallbacDelegate(object sender, TaskTicketProgressCallbackEventArgs e);
+    public delegate void TaskProgressCallbackDelegate(object sender, TaskTicketProgressCallbackEventArgs e);
 
     /// <summary>
     /// Lets the engine report completion, progress and state changes back to a ticket and store its
