@@ -125,7 +125,7 @@ namespace WelvaZa.EnviroCom.Views
                         // second wait.
                         if (_settleTimer != null && _settleTimer.IsEnabled)
                             return;
-                        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(300) };
+                        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(ViewModel.TEMPERATURE_STABILIZATION_TIMEOUT) };
                         _settleTimer = timer;
                         timer.Start();
                         timer.Tick += delegate (Object s, EventArgs args)

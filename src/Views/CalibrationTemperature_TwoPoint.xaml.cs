@@ -175,7 +175,7 @@ namespace WelvaZa.EnviroCom.Views
                         // opens. A later match while it waits starts no second wait.
                         if (_settleTimer1 != null && _settleTimer1.IsEnabled)
                             return;
-                        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(300) };
+                        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(ViewModel.TEMPERATURE_STABILIZATION_TIMEOUT) };
                         _settleTimer1 = timer;
                         timer.Start();
                         timer.Tick += delegate (Object s, EventArgs args)
@@ -208,7 +208,7 @@ namespace WelvaZa.EnviroCom.Views
                         // opens. A later match while it waits starts no second wait.
                         if (_settleTimer2 != null && _settleTimer2.IsEnabled)
                             return;
-                        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(300) };
+                        DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(ViewModel.TEMPERATURE_STABILIZATION_TIMEOUT) };
                         _settleTimer2 = timer;
                         timer.Start();
                         timer.Tick += delegate (Object s, EventArgs args)
