@@ -62,11 +62,10 @@ namespace WelvaZa.EnviroCom
         {
             // NaN would break the layout transform, so it falls back to 1.
             if (double.IsNaN(value))
-                return 1.0f;
+                return 1.0;
 
             // Floor of 0.1 keeps the scale positive and content visible.
-            value = Math.Max(0.1, value);
-            return value;
+            return Math.Max(0.1, value);
         }
 
         protected virtual void OnScaleValueChanged(double oldValue, double newValue)

@@ -166,8 +166,7 @@ namespace WelvaZa.EnviroCom
         public ProgramViewModel Clone()
         {
             var json = JsonConvert.SerializeObject(this);
-            var clone = JsonConvert.DeserializeObject<ProgramViewModel>(json);
-            return clone;
+            return JsonConvert.DeserializeObject<ProgramViewModel>(json);
         }
 
         #region INotifyPropertyChanged members

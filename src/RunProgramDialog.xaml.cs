@@ -26,7 +26,7 @@ namespace WelvaZa.EnviroCom
         {
             InitializeComponent();
             StartDate = DateTime.Now;
-            startDate.Value = (DateTime?)DateTime.Now;
+            startDate.Value = DateTime.Now;
         }
 
         private void btnRun_Click(object sender, RoutedEventArgs e)

@@ -239,8 +239,7 @@ namespace WelvaZa.EnviroCom
         public SettingsViewModel Clone()
         {
             var json = JsonConvert.SerializeObject(this);
-            var clone = JsonConvert.DeserializeObject<SettingsViewModel>(json);
-            return clone;
+            return JsonConvert.DeserializeObject<SettingsViewModel>(json);
         }
 
         /// <summary>

@@ -1068,7 +1068,7 @@ namespace WelvaZa.EnviroCom
             InvokePropertyChanged("AnalyticsData");
 
             // The average is recomputed over every stored sample on each reading.
-            var averageValue = AnalyticsData.Sum(o => o.Value) / (decimal)AnalyticsData.Count;
+            var averageValue = AnalyticsData.Sum(o => o.Value) / AnalyticsData.Count;
             if (_analyticsAverageTemp != averageValue)
             {
                 _analyticsAverageTemp = averageValue;
@@ -1082,8 +1082,6 @@ namespace WelvaZa.EnviroCom
         /// </summary>
         public Exception SaveAnalytics(string filename)
         {
-            Exception exResult = null;
-
             try
             {
                 if (File.Exists(filename))
@@ -1102,10 +1100,8 @@ namespace WelvaZa.EnviroCom
             }
             catch (Exception ex)
             {
-                exResult = ex;
+                return ex;
             }
-
-            return exResult;
         }
 
         #endregion

@@ -13,10 +13,9 @@ namespace WelvaZa.EnviroCom.Reports
         {
             for(int i = 0; i < source.Length; i++)
             {
-                string strWord =  string.Format("{0}",word);
-                if(source[i].Contains(strWord))
+                if(source[i].Contains(word))
                 {
-                    source[i] = source[i].Replace(strWord, newWord);
+                    source[i] = source[i].Replace(word, newWord);
                 }
             }
 

@@ -86,7 +86,7 @@ namespace WelvaZa.EnviroCom.Views
                 _editAddNew = false;
                 // Editing works on a clone, so the listed program changes only when saved, and
                 // each item's List is pointed at the clone's own ProgramItems.
-                this.EditProfile = this.SelectedProgram.Clone() as ProgramViewModel;
+                this.EditProfile = this.SelectedProgram.Clone();
                 foreach (var item in this.EditProfile.ProgramItems)
                 {
                     item.List = this.EditProfile.ProgramItems;

@@ -253,17 +253,11 @@ namespace WelvaZa.EnviroCom.Views
 
             // The low range is fitted from points 1 and 2 and the high range from points 3 and 4.
             // Both results are sent in a single SetCalibration call.
-            System.UInt16 newAls1 = Manager.CalcAhs(Als, Bls, s1, s2, b1, b2);
-            System.Int16 newBls1 = Manager.CalcBhs(Als, Bls, s1, s2, b1, b2);
+            Manager.CalibrationData.Als = Manager.CalcAhs(Als, Bls, s1, s2, b1, b2);
+            Manager.CalibrationData.Bls = Manager.CalcBhs(Als, Bls, s1, s2, b1, b2);
 
-            Manager.CalibrationData.Als = newAls1;
-            Manager.CalibrationData.Bls = newBls1;
-
-            System.UInt16 newAhs1 = Manager.CalcAhs(Ahs, Bhs, s3, s4, b3, b4);
-            System.Int16 newBhs1 = Manager.CalcBhs(Ahs, Bhs, s3, s4, b3, b4);
-
-            Manager.CalibrationData.Ahs = newAhs1;
-            Manager.CalibrationData.Bhs = newBhs1;
+            Manager.CalibrationData.Ahs = Manager.CalcAhs(Ahs, Bhs, s3, s4, b3, b4);
+            Manager.CalibrationData.Bhs = Manager.CalcBhs(Ahs, Bhs, s3, s4, b3, b4);
 
             Manager.SetCalibration();
 

@@ -155,11 +155,8 @@ namespace WelvaZa.EnviroCom.Views
             float b1 = (float)spinnerBhs1.Value.Value - Bhs;
             float b2 = (float)spinnerBhs2.Value.Value - Bhs;
 
-            System.UInt16 newAhs1 = Manager.CalcAhs(Ahs, Bhs, s1, s2, b1, b2);
-            System.Int16 newBhs1 = Manager.CalcBhs(Ahs, Bhs, s1, s2, b1, b2);
-
-            Manager.CalibrationData.Ahs = newAhs1;
-            Manager.CalibrationData.Bhs = newBhs1;
+            Manager.CalibrationData.Ahs = Manager.CalcAhs(Ahs, Bhs, s1, s2, b1, b2);
+            Manager.CalibrationData.Bhs = Manager.CalcBhs(Ahs, Bhs, s1, s2, b1, b2);
 
             Manager.SetCalibration();
 
