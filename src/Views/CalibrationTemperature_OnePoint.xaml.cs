@@ -28,8 +28,8 @@ namespace WelvaZa.EnviroCom.Views
             {
                 // The notice blinks only while the label has text. Reset and the settle timer
                 // clear the text, so blinking stops even if this timer keeps running.
-                if ((lblSevValueStatus.Content != null) && (lblSevValueStatus.Content.ToString().Length > 0))
-                    lblSevValueStatus.Visibility = ((lblSevValueStatus.Visibility == Visibility.Visible) ? Visibility.Collapsed : Visibility.Visible);
+                if ((lblSetValueStatus.Content != null) && (lblSetValueStatus.Content.ToString().Length > 0))
+                    lblSetValueStatus.Visibility = ((lblSetValueStatus.Visibility == Visibility.Visible) ? Visibility.Collapsed : Visibility.Visible);
             };
         }
         #endregion
@@ -63,8 +63,8 @@ namespace WelvaZa.EnviroCom.Views
             // setpoint is also 0. SetCurrentValue keeps the box bound to MeasureTemp.
             tbTempDevice1.SetCurrentValue(Xceed.Wpf.Toolkit.DecimalUpDown.ValueProperty, Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_1));
             tbTempRef1.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.ReferenceMeasurement_1);
-            lblSevValueStatus.Visibility = Visibility.Collapsed;
-            lblSevValueStatus.Content = "";
+            lblSetValueStatus.Visibility = Visibility.Collapsed;
+            lblSetValueStatus.Content = "";
         }
 
         #region Temperature One-Point
@@ -87,9 +87,9 @@ namespace WelvaZa.EnviroCom.Views
                 Manager.SetDeviceTemperature(Manager.CalibrationModel.Temperature.UserSet_1);
                 btnSet1.IsEnabled = false;
                 tbTempSet1.IsEnabled = false;
-                lblSevValueStatus.Foreground = Brushes.Red;
-                lblSevValueStatus.Content = "PLEASE WAIT...";
-                lblSevValueStatus.Visibility = Visibility.Visible;
+                lblSetValueStatus.Foreground = Brushes.Red;
+                lblSetValueStatus.Content = "PLEASE WAIT...";
+                lblSetValueStatus.Visibility = Visibility.Visible;
                 _waitTimer.Start();
             }
         }
@@ -119,7 +119,7 @@ namespace WelvaZa.EnviroCom.Views
                     // count.
                     if (tbTempDevice1.Value.Value == tbTempSet1.Value.Value)
                     {
-                        lblSevValueStatus.Foreground = Brushes.Green;
+                        lblSetValueStatus.Foreground = Brushes.Green;
                         // The label turns green at once, but the reference entry only opens after
                         // this 300 s (5 min) settling wait. A later match while it runs starts no
                         // second wait.
@@ -132,8 +132,8 @@ namespace WelvaZa.EnviroCom.Views
                         {
                             timer.Stop();
                             _waitTimer.Stop();
-                            lblSevValueStatus.Visibility = Visibility.Collapsed;
-                            lblSevValueStatus.Content = "";
+                            lblSetValueStatus.Visibility = Visibility.Collapsed;
+                            lblSetValueStatus.Content = "";
                             btnRef1.IsEnabled = true;
                             tbTempRef1.IsEnabled = true;
                         };

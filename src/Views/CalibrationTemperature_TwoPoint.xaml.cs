@@ -29,12 +29,12 @@ namespace WelvaZa.EnviroCom.Views
             {
                 // Only one notice blinks at a time. Notice 2 blinks only while notice 1 is empty,
                 // which holds once point 1 has settled.
-                if ((lblSevValueStatus1.Content != null) && (lblSevValueStatus1.Content.ToString().Length > 0))
-                    lblSevValueStatus1.Visibility = (lblSevValueStatus1.Visibility == Visibility.Visible)
+                if ((lblSetValueStatus1.Content != null) && (lblSetValueStatus1.Content.ToString().Length > 0))
+                    lblSetValueStatus1.Visibility = (lblSetValueStatus1.Visibility == Visibility.Visible)
                         ? Visibility.Collapsed
                         : Visibility.Visible;
-                else if ((lblSevValueStatus2.Content != null) && (lblSevValueStatus2.Content.ToString().Length > 0))
-                    lblSevValueStatus2.Visibility = (lblSevValueStatus2.Visibility == Visibility.Visible)
+                else if ((lblSetValueStatus2.Content != null) && (lblSetValueStatus2.Content.ToString().Length > 0))
+                    lblSetValueStatus2.Visibility = (lblSetValueStatus2.Visibility == Visibility.Visible)
                         ? Visibility.Collapsed
                         : Visibility.Visible;
             };
@@ -78,10 +78,10 @@ namespace WelvaZa.EnviroCom.Views
             tbTempSet2.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.UserSet_2);
             tbTempDevice2.SetCurrentValue(Xceed.Wpf.Toolkit.DecimalUpDown.ValueProperty, Convert.ToDecimal(Manager.CalibrationModel.Temperature.DeviceMeasurement_2));
             tbTempRef2.Value = Convert.ToDecimal(Manager.CalibrationModel.Temperature.ReferenceMeasurement_2);
-            lblSevValueStatus1.Visibility = Visibility.Collapsed;
-            lblSevValueStatus2.Visibility = Visibility.Collapsed;
-            lblSevValueStatus1.Content = "";
-            lblSevValueStatus2.Content = "";
+            lblSetValueStatus1.Visibility = Visibility.Collapsed;
+            lblSetValueStatus2.Visibility = Visibility.Collapsed;
+            lblSetValueStatus1.Content = "";
+            lblSetValueStatus2.Content = "";
         }
 
         #region Temperature Two-Point
@@ -104,9 +104,9 @@ namespace WelvaZa.EnviroCom.Views
                 Manager.SetDeviceTemperature(Manager.CalibrationModel.Temperature.UserSet_1);
                 btnSet1.IsEnabled = false;
                 tbTempSet1.IsEnabled = false;
-                lblSevValueStatus1.Foreground = Brushes.Red;
-                lblSevValueStatus1.Content = "PLEASE WAIT...";
-                lblSevValueStatus1.Visibility = Visibility.Visible;
+                lblSetValueStatus1.Foreground = Brushes.Red;
+                lblSetValueStatus1.Content = "PLEASE WAIT...";
+                lblSetValueStatus1.Visibility = Visibility.Visible;
                 _waitTimer.Start();
             }
         }
@@ -141,9 +141,9 @@ namespace WelvaZa.EnviroCom.Views
                 Manager.SetDeviceTemperature(Manager.CalibrationModel.Temperature.UserSet_2);
                 btnSet2.IsEnabled = false;
                 tbTempSet2.IsEnabled = false;
-                lblSevValueStatus2.Foreground = Brushes.Red;
-                lblSevValueStatus2.Content = "PLEASE WAIT...";
-                lblSevValueStatus2.Visibility = Visibility.Visible;
+                lblSetValueStatus2.Foreground = Brushes.Red;
+                lblSetValueStatus2.Content = "PLEASE WAIT...";
+                lblSetValueStatus2.Visibility = Visibility.Visible;
                 _waitTimer.Start();
             }
         }
@@ -170,7 +170,7 @@ namespace WelvaZa.EnviroCom.Views
                     // Requires an exact decimal match with setpoint 1.
                     if (tbTempDevice1.Value.Value == tbTempSet1.Value.Value)
                     {
-                        lblSevValueStatus1.Foreground = Brushes.Green;
+                        lblSetValueStatus1.Foreground = Brushes.Green;
                         // After a match, point 1 waits 300 s (5 min) before its reference entry
                         // opens. A later match while it waits starts no second wait.
                         if (_settleTimer1 != null && _settleTimer1.IsEnabled)
@@ -184,8 +184,8 @@ namespace WelvaZa.EnviroCom.Views
                             // This stops the shared blink timer, which also stops any blinking of
                             // notice 2.
                             _waitTimer.Stop();
-                            lblSevValueStatus1.Visibility = Visibility.Collapsed;
-                            lblSevValueStatus1.Content = "";
+                            lblSetValueStatus1.Visibility = Visibility.Collapsed;
+                            lblSetValueStatus1.Content = "";
                             btnRef1.IsEnabled = true;
                             tbTempRef1.IsEnabled = true;
                         };
@@ -203,7 +203,7 @@ namespace WelvaZa.EnviroCom.Views
                     // Requires an exact decimal match with setpoint 2.
                     if (tbTempDevice2.Value.Value == tbTempSet2.Value.Value)
                     {
-                        lblSevValueStatus2.Foreground = Brushes.Green;
+                        lblSetValueStatus2.Foreground = Brushes.Green;
                         // After a match, point 2 waits 300 s (5 min) before its reference entry
                         // opens. A later match while it waits starts no second wait.
                         if (_settleTimer2 != null && _settleTimer2.IsEnabled)
@@ -215,8 +215,8 @@ namespace WelvaZa.EnviroCom.Views
                         {
                             timer.Stop();
                             _waitTimer.Stop();
-                            lblSevValueStatus2.Visibility = Visibility.Collapsed;
-                            lblSevValueStatus2.Content = "";
+                            lblSetValueStatus2.Visibility = Visibility.Collapsed;
+                            lblSetValueStatus2.Content = "";
                             btnRef2.IsEnabled = true;
                             tbTempRef2.IsEnabled = true;
                         };
