@@ -30,6 +30,16 @@ namespace WelvaZa.EnviroCom.Common {
             }
         }
 
+        /// <summary>
+        /// The addresses in AlarmMessageTo, which separates them with ';'; trimmed, without empty
+        /// entries.
+        /// </summary>
+        public static string[] AlarmRecipients {
+            get {
+                return (ConfigurationManager.Configuration.AlarmMessageTo ?? "").Split(';').Select(o => o.Trim()).Where(o => o.Length > 0).ToArray();
+            }
+        }
+
         static EmailManager() {
             _timer = new System.Timers.Timer();
             _timer.Elapsed += _timer_Tick;
@@ -81,7 +91,7 @@ namespace WelvaZa.EnviroCom.Common {
             EmailMessage message = new EmailMessage() {
                 Subject = configuration.AlarmMessageSubject,
                 Message = configuration.AlarmMessage,
-                EmailTo = (configuration.AlarmMessageTo ?? "").Split(';').Select(o => o.Trim()).Where(o => o.Length > 0).ToArray()
+                EmailTo = AlarmRecipients
             };
             lock (_messages) {
                 _messages.Add(message);
@@ -97,7 +107,7 @@ namespace WelvaZa.EnviroCom.Common {
             EmailMessage message = new EmailMessage() {
                 Subject = configuration.CalibrationMessageSubject,
                 Message = content,
-                EmailTo = (configuration.AlarmMessageTo ?? "").Split(';').Select(o => o.Trim()).Where(o => o.Length > 0).ToArray()
+                EmailTo = AlarmRecipients
             };
             lock (_messages) {
                 _messages.Add(message);

@@ -1,7 +1,6 @@
 namespace WelvaZa.EnviroCom.Views
 {
     using System;
-    using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -52,8 +51,7 @@ namespace WelvaZa.EnviroCom.Views
                 return;
             }
 
-            string[] emailTo = (this.ViewModel.AlarmMessageTo ?? "").Split(';').Select(o => o.Trim()).Where(o => o.Length > 0).ToArray();
-            Exception error = EmailManager.TestEmail(this.ViewModel.AlarmMessage, this.ViewModel.AlarmMessageSubject, emailTo);
+            Exception error = EmailManager.TestEmail(this.ViewModel.AlarmMessage, this.ViewModel.AlarmMessageSubject, EmailManager.AlarmRecipients);
             if (error != null)
             {
                 MessageBox.Show(error.Message, "EnviroApp");
